@@ -351,7 +351,8 @@ namespace Calbevex.HscLiteCustomInstaller
             string appPath = _binPath + "application";
 
             // adjust environment as necessary
-            string origEnvVarValue = Environment.GetEnvironmentVariable("PATH", EnvironmentVariableTarget.Machine);
+            // Outside Windows there is no machine-level PATH (null): it is taken as empty.
+            string origEnvVarValue = Environment.GetEnvironmentVariable("PATH", EnvironmentVariableTarget.Machine) ?? string.Empty;
             string newEnvVarValue = origEnvVarValue;
 
             // Now add the paths if they don't exist
