@@ -64,6 +64,11 @@ namespace Calbevex.HscLiteCustomInstaller
         /// changed it, so rollback restores only what this run altered.
         /// </summary>
         private string _origPATH_ENV_VAR = string.Empty;
+        /// <summary>
+        /// Holds the machine SCS_CONFIG_FILE as it was before this run, so rollback puts back the
+        /// value of an earlier installation.
+        /// </summary>
+        private string _origScsConfigFile = Environment.GetEnvironmentVariable(ScsConfigFileEnvVar, EnvironmentVariableTarget.Machine);
 
         #endregion private declarations
 
@@ -156,6 +161,7 @@ namespace Calbevex.HscLiteCustomInstaller
                 // Any failure in the steps above undoes environment, SysConfig and web archive
                 // changes in one place.
                 RollBack();
+                throw;
             }
             finally
             {
@@ -218,7 +224,7 @@ namespace Calbevex.HscLiteCustomInstaller
             _sysconfig.HostedScVersion.SetValue(string.Empty);
 
             //Delete the web service file and set the web server path to empty
-            String fullPath = _sysconfig.WebServerDirectory.GetValue() + "smartcard-ws.war";
+            String fullPath = Path.Combine(_sysconfig.WebServerDirectory.GetValue(), "smartcard-ws.war");
             if (File.Exists(fullPath))
             {
                 File.Delete(fullPath);
@@ -276,7 +282,7 @@ namespace Calbevex.HscLiteCustomInstaller
             _sysconfig.ModTest.SetValue(testValue);
             if (_sysconfig.ModTest.GetValue() != testValue)
             {
-                new DccInstallException(
+                throw new DccInstallException(
                     ConfigurationErrorCode,
                     String.Format(StrRes.ErrCannotModifySysconfigFmt, _sysConfigFilePath),
                     LogFile);
@@ -445,8 +451,8 @@ namespace Calbevex.HscLiteCustomInstaller
         {
             try
             {
-                // A null value removes the machine-level variable.
-                Environment.SetEnvironmentVariable(ScsConfigFileEnvVar, null, EnvironmentVariableTarget.Machine);
+                // Puts back the machine-level value from before this run; null removes the variable.
+                Environment.SetEnvironmentVariable(ScsConfigFileEnvVar, _origScsConfigFile, EnvironmentVariableTarget.Machine);
 
             }
             catch (Exception ex)

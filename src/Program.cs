@@ -111,11 +111,13 @@ namespace Calbevex.HscLiteCustomInstaller
             SimpleLogFile logFile = null;
             try
             {
-                // Failures are swallowed and null is returned; callers must cope with a null log.
+                // Failures go to the event log and null is returned; callers must cope with a null log.
                 logFile = new SimpleLogFile(logPath + "install", "InstallLog.txt");
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                System.Diagnostics.EventLog.WriteEntry("HscLiteInstaller", String.Format("Error Message = {0} \n Stack Trace = {1}", ex.Message, ex.StackTrace), System.Diagnostics.EventLogEntryType.Error);
+            }
 
             return logFile;
         }

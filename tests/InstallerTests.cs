@@ -107,6 +107,24 @@ namespace Calbevex.HscLiteCustomInstaller.Tests
             }
         }
 
+        /// <summary>
+        /// Runs the body with the event log kept under the test's folder and returns its entries.
+        /// </summary>
+        private string[] EventLogEntries(Action body)
+        {
+            string eventLog = Path.Combine(_root, "eventlog");
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
+            try
+            {
+                body();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
+            }
+            return Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText).ToArray();
+        }
+
         #endregion helpers
 
         [Fact]
@@ -141,12 +159,20 @@ namespace Calbevex.HscLiteCustomInstaller.Tests
             File.WriteAllText(_web + "smartcard-ws.war", "earlier");
             byte[] before = File.ReadAllBytes(_sysConfig);
 
-            Install(_sysConfig);
+            string[] entries = EventLogEntries(() => Install(_sysConfig));
 
             Assert.Contains("ERROR", Log());
             Assert.Contains("Restoring the SysConfig backup", Log());
             Assert.Equal(before, File.ReadAllBytes(_sysConfig));
             Assert.False(File.Exists(_sysConfig + ".installbak"));
+            Assert.False(File.Exists(_web + "smartcard-ws.war"));
+            Assert.Contains(entries, entry => entry.Contains("HSC-WS/smartcard-ws.war"));
+
+            // A SysConfig that drops what is written fails the write test.
+            File.WriteAllText(_app + "HSC-WS/smartcard-ws.war", "archive");
+            System.Diagnostics.Process.Start("ln", String.Format("-s /dev/null {0}Dropping.ini", _app)).WaitForExit();
+            Install(_app + "Dropping.ini");
+            Assert.Contains("Cannot modify the SysConfig file", Log());
             Assert.False(File.Exists(_web + "smartcard-ws.war"));
         }
 
@@ -224,25 +250,23 @@ namespace Calbevex.HscLiteCustomInstaller.Tests
                 Assert.Equal("keep", settings["Other"]);
                 Assert.Equal("2.1.0", settings["Version"]);
                 Assert.False(File.Exists(_web + "smartcard-ws.war"));
+
+                // A web server path given without its trailing separator.
+                Run(String.Format("2.1.0,{0},,{1},I", _app, _web.TrimEnd('/')));
+                Run(String.Format("2.1.0,{0},,{1},U", _app, _web.TrimEnd('/')));
+                Assert.False(File.Exists(_web + "smartcard-ws.war"));
             });
         }
 
         [Fact]
         public void MissingArgumentsGoToEventLog()
         {
-            string eventLog = Path.Combine(_root, "eventlog");
-            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
-            try
+            string[] entries = EventLogEntries(() =>
             {
                 Run();
                 Run(String.Format("2.1.0,{0}", _app));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", null);
-            }
+            });
 
-            string[] entries = Directory.GetFiles(eventLog, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText).ToArray();
             Assert.Equal(2, entries.Length);
             Assert.All(entries, entry => Assert.Contains("Source: HscLiteInstaller", entry));
             Assert.Contains(entries, entry => entry.Contains("Given: 2.1.0," + _app));
