@@ -300,8 +300,7 @@ namespace Calbevex.HscLiteCustomInstaller
         /// </summary>
         private void SetConfiguration()
         {
-            // Casts through int to store the enum value as defined.
-            _sysconfig.InstallType.SetValue((InstallType)(int)InstallType.XPCOMBINED);
+            _sysconfig.InstallType.SetValue(InstallType.XPCOMBINED);
             _sysconfig.HscLite.SetValue(true);
             _sysconfig.Version.SetValue(Version);
 
