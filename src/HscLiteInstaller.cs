@@ -7,7 +7,6 @@ using System.Globalization;
 
 using Microsoft.Win32;
 
-using Ptl = Calbevex.Software.Cdnlib;
 using Calbevex.EDL.Configuration;
 
 // Lib mgmt

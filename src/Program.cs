@@ -13,7 +13,6 @@
 ***********************************************************************************************************/
 
 using System;
-using Ptl = Calbevex.Software.Cdnlib;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
